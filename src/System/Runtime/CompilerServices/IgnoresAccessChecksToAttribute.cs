@@ -1,0 +1,13 @@
+/*
+ * Declares this attribute under its full name for assembly-level use, once per named assembly.
+ */
+namespace System.Runtime.CompilerServices
+{
+    [AttributeUsageAttribute(AttributeTargets.Assembly, AllowMultiple = true)]
+    internal sealed class IgnoresAccessChecksToAttribute : Attribute
+    {
+        public IgnoresAccessChecksToAttribute(string assemblyName)
+        {
+        }
+    }
+}
