@@ -136,8 +136,9 @@ namespace UnityEngine
 
         private static float Degrees(double radians)
         {
-            var d = (float)(radians * 180.0 / Math.PI) % 360f;
-            return d < 0f ? d + 360f : d;
+            var d = (float)(radians * 180.0 / Math.PI);
+            if (d < 0f) d += 360f;
+            return d >= 360f ? d - 360f : d;
         }
     }
 

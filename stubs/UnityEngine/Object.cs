@@ -98,7 +98,7 @@ namespace UnityEngine
             if (component.destroyed) return;
             component.destroyed = true;
             var behaviour = component as MonoBehaviour;
-            if (behaviour != null && behaviour.woken) behaviour.Call("OnDestroy");
+            if ((object)behaviour != null && behaviour.woken) behaviour.Call("OnDestroy");
         }
 
         public static GameObject Instantiate(GameObject original, Transform parent)
