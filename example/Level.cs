@@ -192,12 +192,10 @@ namespace FellowDroid.Example
             return text.ToString();
         }
 
-        /// <summary>Path from root, or the full path when the node is outside it.</summary>
+        /// <summary>The plug-in's own path from root, or the node's name marked outside.</summary>
         private static string PathOf(Transform node, Transform root)
         {
-            var parts = new List<string>();
-            for (var t = node; t != null && t != root; t = t.parent) parts.Insert(0, t.name);
-            return (node.IsChildOf(root) ? "" : "outside:") + string.Join("/", parts);
+            return RigMirror.Path(root, node) ?? "outside:" + node.name;
         }
 
         /// <summary>Builds [RIG]/Hips/Spine/Head with the mesh_ body parts; returns hips, spine and head.</summary>
