@@ -35,9 +35,8 @@ namespace FellowDroid
             {
                 // Обновили чужой мод и переименовали — мод не должен из-за этого падать.
                 Plugin.Log.LogWarning(
-                    "Fellow Droid: в " + TypeName + " не нашлись " + "PickRandomVariantRPC" +
-                    " или " + "TransformImpulseRPC" + ". Похоже, чужой мод обновился " +
-                    "и переименовал их.");
+                    "Fellow Droid: в " + TypeName + " не нашлись PickRandomVariantRPC или TransformImpulseRPC. " +
+                    "Похоже, чужой мод обновился и переименовал их.");
                 return false;
             }
 

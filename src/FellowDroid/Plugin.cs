@@ -43,7 +43,7 @@ namespace FellowDroid
             harmony = new Harmony(Guid);
             if (!Patches.TryPatch(harmony))
             {
-                Log.LogWarning(Name + ": мод " + "Wesleys Enemies" + " не найден, делать нечего.");
+                Log.LogWarning(Name + ": мод Wesleys Enemies не найден, делать нечего.");
                 return;
             }
             Log.LogInfo(Name + " " + Version + " loaded.");
