@@ -3,7 +3,7 @@
  */
 namespace System.Runtime.CompilerServices
 {
-    [AttributeUsageAttribute(AttributeTargets.Assembly, AllowMultiple = true)]
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
     internal sealed class IgnoresAccessChecksToAttribute : Attribute
     {
         public IgnoresAccessChecksToAttribute(string assemblyName)
